@@ -63,13 +63,13 @@ namespace com.lanritro.nirvana.client
 
         public nChannelAttributes[] getChannels(String name)
         {
-            return readLines().Select(channelName).Where(found => found == name || (found != null && found.StartsWith(name + "/")))
+            return channelNames().Where(found => found == name || found.StartsWith(name + "/"))
                 .Select(found => new nChannelAttributes(found)).ToArray();
         }
 
         public nChannel findChannel(nChannelAttributes attributes)
         {
-            if (!readLines().Select(channelName).Contains(attributes.getFullName()))
+            if (!channelNames().Contains(attributes.getFullName()))
             {
                 throw new nChannelNotFoundException("No channel " + attributes.getFullName());
             }
@@ -80,6 +80,11 @@ namespace com.lanritro.nirvana.client
         internal String[] readLines()
         {
             return File.ReadAllText(realmFile ?? throw new nSessionNotConnectedException("The session is not connected")).Split('\n');
+        }
+
+        private IEnumerable<String> channelNames()
+        {
+            return readLines().Select(channelName).Where(found => found != null);
         }
 
         // The channel that a line starts, or null for an event line.
