@@ -51,12 +51,16 @@ namespace com.lanritro.nirvana.apps
                     Console.WriteLine("Purged all events between " + starteid + " and " + endeid + " on " + results[ctr].getFullName());
                 }
             }
-            catch (nSessionPausedException)
+            catch (nSessionPausedException spe)
             {
+                Console.WriteLine("The session has been paused, so the requested operation was not carried out.");
+                Console.WriteLine("Please resume the session and try again.");
+                Console.WriteLine(spe.StackTrace);
+                System.Environment.Exit(1);
             }
             catch (nIllegalArgumentException iae)
             {
-                // These handlers print the stack trace and then fall through to close the session,
+                // This handler prints the stack trace and then falls through to close the session,
                 // so the process does not exit with status 1.
                 Console.WriteLine("Failed due to the following Illegal Argument exception ");
                 Console.WriteLine(iae.StackTrace);
@@ -133,15 +137,13 @@ namespace com.lanritro.nirvana.apps
         //--------------------------------------------------------------
         protected override void processArgs(String[] args)
         {
-            // Fewer than four arguments prints the usage text and exits with status 1 before any
-            // connection is made.
-            if (args.Length < 4)
+            // Fewer than four or more than five arguments prints the usage text and exits with
+            // status 1 before any connection is made.
+            if (args.Length < 4 || args.Length > 5)
             {
                 Usage();
                 System.Environment.Exit(1);
             }
-            // With more than five arguments neither case matches, so every field keeps its
-            // default: RNAME and channel stay null and endeid stays -1.
             switch (args.Length)
             {
                 case 4:

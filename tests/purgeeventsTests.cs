@@ -45,6 +45,7 @@ public class purgeeventsTests
 
     [Theory]
     [InlineData(1, "Usage", "nsp://localhost:9000", "/sample/orders", "0")]
+    [InlineData(1, "Usage", "nsp://localhost:9000", "/sample/orders", "0", "1", "colour", "=", "red")]
     [InlineData(1, "check your RNAME", "nsp://localhost:9001", "/sample/orders", "0", "1")]
     [InlineData(0, "Illegal Argument", "nsp://localhost:9000", "/sample/orders", "0", "1", "colour ~ red")]
     public void TellsAFailureAndPurgesNothing(int expectedStatus, String expectedOutput, params String[] args)
