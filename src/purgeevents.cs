@@ -36,7 +36,7 @@ namespace com.lanritro.nirvana.apps
                     //Get nChannel object for each channel
                     nChannel thisChannel = mySession.findChannel(results[ctr]);
                     //Purge all events in range with or without the specified filter
-                    if (!String.IsNullOrEmpty(filter) && filter.Length > 0)
+                    if (!String.IsNullOrEmpty(filter))
                     {
                         // This branch runs only when a non-empty filter was given, so only events
                         // in the range that match the filter are removed.
